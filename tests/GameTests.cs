@@ -31,6 +31,7 @@ public class GameTests
     static string Sprite(string image) => Find(image).GetComponent<UnityEngine.UI.Image>().sprite.name;
     static float Volume => Object.FindObjectOfType<AudioSource>().volume;
     static bool Mute => Object.FindObjectOfType<AudioSource>().mute;
+    static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
     static GameManager Game => Object.FindObjectOfType<GameManager>();
     int Lines(string line) => output.ToString().Split('\n').Count(l => l.TrimEnd() == line);
 
@@ -78,7 +79,7 @@ public class GameTests
         Run("Menu.BtnRight", "Menu.BtnStart");
         Assert.True(PlayerPrefs.GetInt("CarNum") == 2 && Active("LevelSelection"));
         Run("Menu.BtnLevel 3");
-        Assert.Equal((3, "Loading"), (PlayerPrefs.GetInt("Level"), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name));
+        Assert.Equal((3, "Loading"), (PlayerPrefs.GetInt("Level"), Scene));
     }
 
     [Fact]
@@ -147,9 +148,9 @@ public class GameTests
     public void LoadingLoadsTheRaceAfterTenSeconds()
     {
         Run("Menu.BtnLevel 1", "wait 9.7");
-        Assert.Equal("Loading", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("Loading", Scene);
         Run("wait 0.3");
-        Assert.Equal("GamePlay1", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("GamePlay1", Scene);
     }
 
     [Fact]
@@ -248,7 +249,7 @@ public class GameTests
     {
         Race(1);
         Run("finish", "GameManager.BtnPause", "GameManager." + button);
-        Assert.Equal((scene, level, false, 1f), (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, PlayerPrefs.GetInt("Level"), FinishLine.Finished, Time.timeScale));
+        Assert.Equal((scene, level, false, 1f), (Scene, PlayerPrefs.GetInt("Level"), FinishLine.Finished, Time.timeScale));
         Assert.True(scene == "Menu" || Active("Level" + level));
     }
 }
