@@ -9,9 +9,9 @@ using UnityEngine.UI;
 public class Menu : MonoBehaviour
 {
     /// <summary>
-    /// The value is static, so the car index browsed last survives scene loads. It stays in 1..3.
+    /// The car index browsed, starting at 1 like the car the scene shows. It stays in 1..3.
     /// </summary>
-    public static int carNum = 1;
+    public int carNum = 1;
     public GameObject MainButtons;
     public GameObject MenuObj;
     public GameObject StartObj;

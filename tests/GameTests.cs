@@ -18,7 +18,6 @@ public class GameTests
         PlayerPrefs.DeleteAll();
         Time.timeScale = 1f;
         FinishLine.Finished = false;
-        Menu.carNum = 1;
         Application.HasQuit = false;
         Console.SetOut(output);
         Host.Start();
@@ -80,6 +79,9 @@ public class GameTests
         Assert.True(PlayerPrefs.GetInt("CarNum") == 2 && Active("LevelSelection"));
         Run("Menu.BtnLevel 3");
         Assert.Equal((3, "Loading"), (PlayerPrefs.GetInt("Level"), Scene));
+        Host.Start();
+        Run("Menu.BtnStart");
+        Assert.True(PlayerPrefs.GetInt("CarNum") == 1 && Active("Car1"));
     }
 
     [Fact]
