@@ -6,8 +6,9 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// One test a job of DESIGN.md, through the example's scenes and commands, then the rules the jobs
-/// rest on. The scripts keep static state, reset here; the tests of one class run one at a time.
+/// One test for each thing the game does, through the example's scenes and commands, then the
+/// rules those rest on. The scripts keep static state, reset here; the tests of one class run one
+/// at a time.
 /// </summary>
 public class GameTests
 {
